@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows;
+using ECUTesterSoftware.Data;
+
+namespace ECUTesterSoftware.I18N {
+    public static class Language {
+
+        public static List<string> CurrentLanguage { get; set; }
+
+        /// <summary>
+        /// Each line of lang.csv is one string, with one ';'-separated column per language. A
+        /// missing column falls back to column 0. The line number is the Translations index, and
+        /// the path is relative to the working directory.
+        /// </summary>
+        public static bool ReadLanguage(int index) {
+
+            var arr = new List<string>();
+
+            if (!File.Exists("content/lang.csv")) {
+                MessageBox.Show("Language file does not exist!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
+            }
+
+            var text = File.ReadAllLines("content/lang.csv");
+
+            foreach (var l in text) {
+                var arr1 = l.Split(';');
+                if (index < arr1.Length)
+                    arr.Add(arr1[index]);
+                else
+                    arr.Add(arr1[0]);
+            }
+
+            CurrentLanguage = arr;
+            // State can be null during startup. Otherwise, bound texts must be notified so they
+            // refresh.
+            if (CurrentState.State != null) {
+                CurrentState.State.NotifyPropertyChanged("Translations");
+                CurrentState.State.NotifyPropertyChanged("CurrentMode");
+                CurrentState.State.NotifyPropertyChanged("ToleranceText");
+            }
+            CurrentState.LanguageIndex = index;
+
+            return true;
+        }
+
+    }
+}
