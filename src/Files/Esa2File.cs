@@ -1,3 +1,4 @@
+using ECUTesterSoftware.Data;
 using ECUTesterSoftware.Files.Internal;
 using ECUTesterSoftware.I18N;
 using Newtonsoft.Json;

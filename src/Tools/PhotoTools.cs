@@ -21,7 +21,7 @@ namespace ECUTesterSoftware.Tools {
 
         }
 
-        public static BitmapImage ToBitmap(byte[] data) {
+        public static BitmapImage ToBitmap(this byte[] data) {
 
             // The stream stays open as StreamSource so that FromBitmap can read it back.
             var stream = new MemoryStream(data);
