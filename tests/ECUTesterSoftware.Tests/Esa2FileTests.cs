@@ -2,6 +2,7 @@ using System.IO;
 using ECUTesterSoftware.Data;
 using ECUTesterSoftware.Files;
 using ECUTesterSoftware.Files.Internal;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace ECUTesterSoftware.Tests;
@@ -64,5 +65,17 @@ public class Esa2FileTests
                 (actual.comparisonTolerance, actual.toleranceForOpenChannel));
         }
         Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void ReadGivesNullForNullJsonAndThrowsForNonJson()
+    {
+        string path = Path.GetTempFileName();
+        File.WriteAllText(path, "null");
+        Assert.Null(Esa2File.Read(path));
+
+        File.WriteAllText(path, "not a test file");
+        Assert.Throws<JsonReaderException>(() => Esa2File.Read(path));
+        File.Delete(path);
     }
 }
