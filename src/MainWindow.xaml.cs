@@ -85,13 +85,20 @@ namespace ECUTesterSoftware
                 FileCreationLayout.DrawFromDevice();
             };
 
-            // This path is relative to the working directory, while ReferenceFiles below is built
-            // from BaseDirectory.
-            if (File.Exists("content/settings.json"))
+            // Like ReferenceFiles below, this path is built from BaseDirectory.
+            if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + "content/settings.json"))
             {
-                // A file holding only "null" deserializes to null. That case falls to the else
-                // branch, which rebuilds Settings from the device's current values.
-                var settingsFile = JsonConvert.DeserializeObject<Settings>(File.ReadAllText("content/settings.json"));
+                // A file holding only "null", or one that is not valid settings JSON, gives null.
+                // That case falls to the else branch, which rebuilds Settings from the device's
+                // current values.
+                Settings settingsFile = null;
+                try
+                {
+                    settingsFile = JsonConvert.DeserializeObject<Settings>(File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "content/settings.json"));
+                }
+                catch (JsonException)
+                {
+                }
                 if (settingsFile != null)
                 {
                     string[] ports = SerialPort.GetPortNames();
@@ -186,7 +193,7 @@ namespace ECUTesterSoftware
                 Settings.ScaleStep = PcbCanvas.scaleStep;
                 Settings.ReverseMovement = PcbCanvas.reverseMovement;
                 Settings.IgnoredMessages = Settings.IgnoredMessages;
-                File.WriteAllText("content/settings.json", JsonConvert.SerializeObject(Settings));
+                File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "content/settings.json", JsonConvert.SerializeObject(Settings));
             };
 
             // Runs after settings are applied, so the lists show the loaded device values.
@@ -260,51 +267,55 @@ namespace ECUTesterSoftware
 
         private void OpenFile(object sender, RoutedEventArgs e)
         {
-            OpenFileDialog openFileDialog = new OpenFileDialog();
-            openFileDialog.Filter = "RFE (*.rfe)|*.rfe";
-            openFileDialog.FilterIndex = 1;
-            if (openFileDialog.ShowDialog() == true)
+            // Unsaved changes are settled first, as for new, close and quit.
+            SaveDialog(() =>
             {
-                try
+                OpenFileDialog openFileDialog = new OpenFileDialog();
+                openFileDialog.Filter = "RFE (*.rfe)|*.rfe";
+                openFileDialog.FilterIndex = 1;
+                if (openFileDialog.ShowDialog() == true)
                 {
-                    State.CurrentFile = Esa2File.Read(openFileDialog.FileName);
-                    FileCreationLayout.PcbCanvas.DrawFromCurrentFile();
-                    FileSettingsLayout.Render(State.CurrentFile.Name, State.CurrentFile.Notes);
-                    UpdateBinaries();
-                    NavigationRail.SwitchTo(1);
-                    PcbCanvas pc = FileCreationLayout.PcbCanvas;
-                    // Marked saved after loading, so SaveDialog does not prompt for a file that
-                    // was only opened.
-                    Esa2File.CurrentFile.isSaved = true;
-                    // The selection runs on a pool thread after a 50 ms wait. It has to go back
-                    // through Dispatcher.Invoke, because the canvas is a UI object.
-                    Task.Run(() =>
+                    try
                     {
-                        Thread.Sleep(50);
-                        Dispatcher.Invoke(() =>
+                        State.CurrentFile = Esa2File.Read(openFileDialog.FileName);
+                        FileCreationLayout.PcbCanvas.DrawFromCurrentFile();
+                        FileSettingsLayout.Render(State.CurrentFile.Name, State.CurrentFile.Notes);
+                        UpdateBinaries();
+                        NavigationRail.SwitchTo(1);
+                        PcbCanvas pc = FileCreationLayout.PcbCanvas;
+                        // Marked saved after loading, so SaveDialog does not prompt for a file that
+                        // was only opened.
+                        Esa2File.CurrentFile.isSaved = true;
+                        // The selection runs on a pool thread after a 50 ms wait. It has to go back
+                        // through Dispatcher.Invoke, because the canvas is a UI object.
+                        Task.Run(() =>
                         {
-                            if (State.CurrentFile.TestPoints.Count > 0)
+                            Thread.Sleep(50);
+                            Dispatcher.Invoke(() =>
                             {
-                                Esa2File.CurrentTestPoint = State.CurrentFile.TestPoints[0];
-                                pc.SelectTestPoint(pc.GetPoint(Esa2File.CurrentTestPoint), true);
-                            }
-                            else
-                            {
-                                pc.SelectTestPoint(null, false);
-                            }
+                                if (State.CurrentFile.TestPoints.Count > 0)
+                                {
+                                    Esa2File.CurrentTestPoint = State.CurrentFile.TestPoints[0];
+                                    pc.SelectTestPoint(pc.GetPoint(Esa2File.CurrentTestPoint), true);
+                                }
+                                else
+                                {
+                                    pc.SelectTestPoint(null, false);
+                                }
 
-                            pc.offset = new Vector2(0, 0);
-                            pc.UpdatePositions();
+                                pc.offset = new Vector2(0, 0);
+                                pc.UpdatePositions();
+                            });
                         });
-                    });
+                    }
+                    catch (Exception ex)
+                    {
+                        // Any failure while reading or rendering the file shows the same invalid-file
+                        // message.
+                        ShowGenericMessage(State.Translations[40], "invalid_rfe_file");
+                    }
                 }
-                catch (Exception ex)
-                {
-                    // Any failure while reading or rendering the file shows the same invalid-file
-                    // message.
-                    ShowGenericMessage(State.Translations[40], "invalid_rfe_file");
-                }
-            }
+            });
         }
 
         private void NewFile(object sender, RoutedEventArgs e)

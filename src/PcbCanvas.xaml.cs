@@ -42,12 +42,11 @@ public partial class PcbCanvas : UserControl
         // not in the list.
         CurrentState.State.RecordNumber = Esa2File.CurrentFile.TestPoints.IndexOf(dtp.testPoint).ToString(CultureInfo.InvariantCulture);
         
-        // Holding Alt clears the set flag so the point can be tested again. This step reads
-        // _selected before the null check below.
+        // Holding Alt clears the set flag so the point can be tested again.
         if(Keyboard.IsKeyDown(Key.LeftAlt) || Keyboard.IsKeyDown(Key.RightAlt))
         {
             dtp.isSet = false;
-            _selected.ellipse.Fill = Brushes.Yellow;
+            dtp.ellipse.Fill = Brushes.Yellow;
         } 
         
         if (_selected!=null)

@@ -32,7 +32,7 @@ namespace ECUTesterSoftware.Display {
                 return scale * (255 - ((value / 3f) - 42));
             }
 
-            if (points == null)
+            if (points == null || points.Length == 0)
                 return;
 
             var prev = new Vector2(0, 0);

@@ -147,9 +147,9 @@ namespace ECUTesterSoftware.Files
 
         public void Save()
         {
-            isSaved = true;
             var serialized = JsonConvert.SerializeObject(this, Formatting.Indented);
             File.WriteAllText(Path, serialized);
+            isSaved = true;
         }
 
     }

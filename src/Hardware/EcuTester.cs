@@ -2,6 +2,7 @@ using ECUTesterSoftware.Data;
 using System;
 using System.Linq;
 using System.Threading;
+using System.IO;
 using System.Windows.Controls;
 using System.IO.Ports;
 
@@ -270,11 +271,14 @@ namespace ECUTesterSoftware.Hardware {
         }
 
         /// <summary>
-        /// The loop ends once the window is gone or the port is closed. Read exceptions are
+        /// The thread reads only the port opened for it. The loop ends once the window is gone or
+        /// that port is closed. A read that fails while the port is still open means the device is
+        /// lost: it is reported, the port selection opens and reading ends. Other exceptions are
         /// swallowed and reading continues.
         /// </summary>
         public static void Initialize() {
 
+            var p = port;
             t = new Thread(() => {
 
                 while (true) {
@@ -285,11 +289,19 @@ namespace ECUTesterSoftware.Hardware {
                             break;
                         }
 
-                        if (!port.IsOpen) {
+                        if (!p.IsOpen) {
                             break;
                         }
 
-                        OnByteAcquired((byte)port.ReadByte());
+                        OnByteAcquired((byte)p.ReadByte());
+
+                    } catch (IOException) when (p.IsOpen) {
+
+                        MainWindow.Instance.Dispatcher.Invoke(() => {
+                            MainWindow.Instance.ShowGenericMessage(CurrentState.State.Translations[47], "invalid_port1");
+                            MainWindow.Instance.OpenPortSelectionDialog();
+                        });
+                        break;
 
                     } catch (Exception) {
 

@@ -12,18 +12,18 @@ namespace ECUTesterSoftware.I18N {
         /// <summary>
         /// Each line of lang.csv is one string, with one ';'-separated column per language. A
         /// missing column falls back to column 0. The line number is the Translations index, and
-        /// the path is relative to the working directory.
+        /// the file is read from the program's own folder.
         /// </summary>
         public static bool ReadLanguage(int index) {
 
             var arr = new List<string>();
 
-            if (!File.Exists("content/lang.csv")) {
+            if (!File.Exists(AppDomain.CurrentDomain.BaseDirectory + "content/lang.csv")) {
                 MessageBox.Show("Language file does not exist!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
 
-            var text = File.ReadAllLines("content/lang.csv");
+            var text = File.ReadAllLines(AppDomain.CurrentDomain.BaseDirectory + "content/lang.csv");
 
             foreach (var l in text) {
                 var arr1 = l.Split(';');

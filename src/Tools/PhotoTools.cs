@@ -7,12 +7,13 @@ namespace ECUTesterSoftware.Tools {
     public static class PhotoTools {
 
         /// <summary>
-        /// Reads the image's StreamSource from its current position. This only works for images
-        /// built from a stream, such as those from ToBitmap.
+        /// Reads the image's StreamSource from its start. This only works for images built from a
+        /// stream, such as those from ToBitmap.
         /// </summary>
         public static byte[] FromBitmap(BitmapImage image) {
 
             var stream = image.StreamSource;
+            stream.Position = 0;
 
             Byte[] byteArr = new Byte[stream.Length];
             stream.Read(byteArr, 0, (int)stream.Length);
