@@ -86,7 +86,8 @@ namespace ECUTesterSoftware
             };
 
             // Like ReferenceFiles below, this path is built from BaseDirectory.
-            if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + "content/settings.json"))
+            string settingsPath = AppDomain.CurrentDomain.BaseDirectory + "content/settings.json";
+            if (File.Exists(settingsPath))
             {
                 // A file holding only "null", or one that is not valid settings JSON, gives null.
                 // That case falls to the else branch, which rebuilds Settings from the device's
@@ -94,7 +95,7 @@ namespace ECUTesterSoftware
                 Settings settingsFile = null;
                 try
                 {
-                    settingsFile = JsonConvert.DeserializeObject<Settings>(File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "content/settings.json"));
+                    settingsFile = JsonConvert.DeserializeObject<Settings>(File.ReadAllText(settingsPath));
                 }
                 catch (JsonException)
                 {
@@ -193,7 +194,7 @@ namespace ECUTesterSoftware
                 Settings.ScaleStep = PcbCanvas.scaleStep;
                 Settings.ReverseMovement = PcbCanvas.reverseMovement;
                 Settings.IgnoredMessages = Settings.IgnoredMessages;
-                File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "content/settings.json", JsonConvert.SerializeObject(Settings));
+                File.WriteAllText(settingsPath, JsonConvert.SerializeObject(Settings));
             };
 
             // Runs after settings are applied, so the lists show the loaded device values.

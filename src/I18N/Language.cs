@@ -18,12 +18,13 @@ namespace ECUTesterSoftware.I18N {
 
             var arr = new List<string>();
 
-            if (!File.Exists(AppDomain.CurrentDomain.BaseDirectory + "content/lang.csv")) {
+            string path = AppDomain.CurrentDomain.BaseDirectory + "content/lang.csv";
+            if (!File.Exists(path)) {
                 MessageBox.Show("Language file does not exist!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
 
-            var text = File.ReadAllLines(AppDomain.CurrentDomain.BaseDirectory + "content/lang.csv");
+            var text = File.ReadAllLines(path);
 
             foreach (var l in text) {
                 var arr1 = l.Split(';');
