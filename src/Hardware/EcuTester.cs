@@ -17,7 +17,7 @@ namespace ECUTesterSoftware.Hardware {
 
         public static SerialPort port;
 
-        private static Thread t;
+        private static Thread readerThread;
 
         private static byte _receiveCounter = 0;
 
@@ -57,9 +57,9 @@ namespace ECUTesterSoftware.Hardware {
         public static void UpdateSettings(short f, short v, byte r, int ct, int oct) {
 
             resistance = r;
-            frequency = (short)(f);
+            frequency = f;
             if (v >= 1) {
-                outputVoltageOffset = (short)(v);
+                outputVoltageOffset = v;
                 if (v == 47)
                     outputVoltageAmplitude = 1;
                 else if (v == 1030)
@@ -93,13 +93,13 @@ namespace ECUTesterSoftware.Hardware {
         /// True when fewer than 28 of the 32 samples lie inside the same 512 ± tolerance band.
         /// </summary>
         public static bool IsChannelAMeasured() {
-            var vm = 0;
+            var samplesInBand = 0;
             for (int i = 0; i < 32; i++) {
                 if (channelA[i].x <= (512 + (512 * channelATolerance * 0.01f)) && channelA[i].x >= (512 - (512 * channelATolerance * 0.01f))) {
-                    vm++;
+                    samplesInBand++;
                 }
             }
-            return vm < 28;
+            return samplesInBand < 28;
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace ECUTesterSoftware.Hardware {
         public static void Initialize() {
 
             var p = port;
-            t = new Thread(() => {
+            readerThread = new Thread(() => {
 
                 while (true) {
 
@@ -308,7 +308,7 @@ namespace ECUTesterSoftware.Hardware {
                     }
                 }
             });
-            t.Start();
+            readerThread.Start();
         }
 
         /// <summary>
@@ -355,10 +355,10 @@ namespace ECUTesterSoftware.Hardware {
         }
 
         /// <summary>
-        /// Requires that Connect succeeded earlier, since t and port are set there.
+        /// Requires that Connect succeeded earlier, since readerThread and port are set there.
         /// </summary>
         public static void Shutdown() {
-            t.Abort();
+            readerThread.Abort();
             port.Close();
         }
 
