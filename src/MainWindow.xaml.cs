@@ -193,7 +193,6 @@ namespace ECUTesterSoftware
                 Settings.LanguageIndex = CurrentState.LanguageIndex;
                 Settings.ScaleStep = PcbCanvas.scaleStep;
                 Settings.ReverseMovement = PcbCanvas.reverseMovement;
-                Settings.IgnoredMessages = Settings.IgnoredMessages;
                 File.WriteAllText(settingsPath, JsonConvert.SerializeObject(Settings));
             };
 
@@ -251,9 +250,9 @@ namespace ECUTesterSoftware
             EcuTester.SetupDevice();
         }
 
-        private void NavigationRail_OnOnLayoutChange(object arg1, int arg2)
+        private void NavigationRail_OnLayoutChange(object sender, int layout)
         {
-            SelectedLayout = arg2;
+            SelectedLayout = layout;
             UpdateLayouts();
         }
 
@@ -328,19 +327,19 @@ namespace ECUTesterSoftware
                                    State.Translations[57] + "\r\n" +
                                    State.Translations[58], "message_new_file", () =>
                 {
-                    SaveFileDialog openFileDialog = new SaveFileDialog();
-                    openFileDialog.Filter = "RFE (*.rfe)|*.rfe";
-                    openFileDialog.FilterIndex = 1;
-                    openFileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory + "ReferenceFiles";
-                    if (openFileDialog.ShowDialog() == true)
+                    SaveFileDialog saveFileDialog = new SaveFileDialog();
+                    saveFileDialog.Filter = "RFE (*.rfe)|*.rfe";
+                    saveFileDialog.FilterIndex = 1;
+                    saveFileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory + "ReferenceFiles";
+                    if (saveFileDialog.ShowDialog() == true)
                     {
                         try
                         {
                             // The new file is written to disk before the image is chosen. If the
                             // image step fails or is cancelled, that file stays on disk while
                             // CurrentFile is reset to null.
-                            State.CurrentFile = new Esa2File(openFileDialog.FileName);
-                            State.CurrentFile.Name = Path.GetFileNameWithoutExtension(openFileDialog.FileName);
+                            State.CurrentFile = new Esa2File(saveFileDialog.FileName);
+                            State.CurrentFile.Name = Path.GetFileNameWithoutExtension(saveFileDialog.FileName);
                             State.CurrentFile.Save();
                         }
                         catch (Exception ex)
@@ -632,7 +631,7 @@ namespace ECUTesterSoftware
             I18N.Language.ReadLanguage(1);
         }
 
-        private void SetLangugagePolish(object sender, RoutedEventArgs e)
+        private void SetLanguagePolish(object sender, RoutedEventArgs e)
         {
             I18N.Language.ReadLanguage(2);
         }
@@ -664,21 +663,21 @@ namespace ECUTesterSoftware
                 onClosed?.Invoke();
                 return;
             }
-            GenericDialogMessage mg = new GenericDialogMessage();
-            mg.Id = id;
-            mg.Message = message;
-            mg.State = State;
-            mg.OnClosed = onClosed;
-            GenericMessageDialog.DataContext = mg;
+            GenericDialogMessage dialogMessage = new GenericDialogMessage();
+            dialogMessage.Id = id;
+            dialogMessage.Message = message;
+            dialogMessage.State = State;
+            dialogMessage.OnClosed = onClosed;
+            GenericMessageDialog.DataContext = dialogMessage;
             GenericMessageDialog.Dialog.IsOpen = true;
         }
 
         /// <summary>
         /// Duplicates are not filtered. The list is persisted only by the exit handler.
         /// </summary>
-        public void AddToIgnored(string ctxId)
+        public void AddToIgnored(string id)
         {
-            Settings.IgnoredMessages.Add(ctxId);
+            Settings.IgnoredMessages.Add(id);
         }
 
         private void CloseCurrentFile(object sender, RoutedEventArgs e)
