@@ -219,8 +219,8 @@ public partial class PcbCanvas : UserControl
         st.ScaleX = 1 / scale;
         st.ScaleY = 1 / scale;
         // Ustawienie pozycji x i y w canvas
-        System.Windows.Controls.Canvas.SetLeft(ellipse, (double)x);
-        System.Windows.Controls.Canvas.SetTop(ellipse, (double)y);
+        System.Windows.Controls.Canvas.SetLeft(ellipse, x);
+        System.Windows.Controls.Canvas.SetTop(ellipse, y);
         DrawnTestPoint dtp = new DrawnTestPoint();
         if (tp == null)
         {
@@ -242,17 +242,17 @@ public partial class PcbCanvas : UserControl
             dtp.testPoint = tp;
         }
         dtp.ellipse = ellipse;
-        ellipse.MouseLeftButtonDown += ElipseMouseDown;
+        ellipse.MouseLeftButtonDown += EllipseMouseDown;
         
         _circles.Add(dtp);
         SelectTestPoint(dtp);
         return dtp;
     }
 
-    private void ElipseMouseDown(object sender, MouseButtonEventArgs e)
+    private void EllipseMouseDown(object sender, MouseButtonEventArgs e)
     {
-        Ellipse eli = sender as Ellipse;
-        DrawnTestPoint dtp = _circles.FirstOrDefault(c => c.ellipse == eli);
+        Ellipse ellipse = sender as Ellipse;
+        DrawnTestPoint dtp = _circles.FirstOrDefault(c => c.ellipse == ellipse);
         if (dtp == null) return;
         // Holding Delete while clicking removes the point from the file and marks the file as
         // unsaved.

@@ -58,10 +58,10 @@ namespace ECUTesterSoftware.Data
             get
             {
                 // The text is "?" when no file is open or when the name is empty.
-                string cFN = CurrentFile?.Name;
-                if (string.IsNullOrEmpty(cFN))
-                    cFN = "?";
-                return cFN;
+                string fileName = CurrentFile?.Name;
+                if (string.IsNullOrEmpty(fileName))
+                    fileName = "?";
+                return fileName;
             }
         }
 
@@ -69,13 +69,13 @@ namespace ECUTesterSoftware.Data
         {
             get
             {
-                string cFN = CurrentFile?.Name;
-                if (string.IsNullOrEmpty(cFN))
-                    cFN = "?";
+                string fileName = CurrentFile?.Name;
+                if (string.IsNullOrEmpty(fileName))
+                    fileName = "?";
 
                 // Layout 0 gives Translations[18]. Any other layout gives Translations[19]
                 // followed by the name in parentheses, for example "(?)" when no file is open.
-                return MainWindow.Instance.SelectedLayout == 0 ? Translations[18] : Translations[19] + "(" + cFN + ")";
+                return MainWindow.Instance.SelectedLayout == 0 ? Translations[18] : Translations[19] + "(" + fileName + ")";
             }
         }
 

@@ -16,7 +16,7 @@ namespace ECUTesterSoftware.I18N {
         /// </summary>
         public static bool ReadLanguage(int index) {
 
-            var arr = new List<string>();
+            var translations = new List<string>();
 
             string path = AppDomain.CurrentDomain.BaseDirectory + "content/lang.csv";
             if (!File.Exists(path)) {
@@ -26,15 +26,15 @@ namespace ECUTesterSoftware.I18N {
 
             var text = File.ReadAllLines(path);
 
-            foreach (var l in text) {
-                var arr1 = l.Split(';');
-                if (index < arr1.Length)
-                    arr.Add(arr1[index]);
+            foreach (var line in text) {
+                var columns = line.Split(';');
+                if (index < columns.Length)
+                    translations.Add(columns[index]);
                 else
-                    arr.Add(arr1[0]);
+                    translations.Add(columns[0]);
             }
 
-            CurrentLanguage = arr;
+            CurrentLanguage = translations;
             // State can be null during startup. Otherwise, bound texts must be notified so they
             // refresh.
             if (CurrentState.State != null) {
